@@ -1,0 +1,97 @@
+"""Opens a Web Forms page and posts it back the way a browser does."""
+import html
+import http.cookiejar
+import os
+import re
+import sqlite3
+import urllib.parse
+import urllib.request
+from html.parser import HTMLParser
+
+DATABASE = os.path.join(os.path.dirname(os.path.dirname(os.path.abspath(__file__))), "App_Data", "BBMASTER.db")
+
+
+class _Form(HTMLParser):
+    """Collects the values that a browser would post: inputs, selects and textareas."""
+
+    def __init__(self):
+        super().__init__()
+        self.fields, self.options = {}, {}
+        self._select = self._textarea = None
+
+    def handle_starttag(self, tag, attrs):
+        a = dict(attrs)
+        name = a.get("name")
+        if tag == "input" and name and a.get("type") not in ("submit", "image", "button"):
+            self.fields[name] = a.get("value") or ""
+        elif tag == "select":
+            self._select = name
+            self.options[name] = []
+        elif tag == "option" and self._select:
+            self.options[self._select].append((a.get("value"), None))
+            if "selected" in a or self._select not in self.fields:
+                self.fields[self._select] = a.get("value")
+        elif tag == "textarea":
+            self._textarea = name
+            self.fields[name] = ""
+
+    def handle_data(self, data):
+        if self._textarea:
+            self.fields[self._textarea] += data
+        elif self._select and self.options[self._select] and self.options[self._select][-1][1] is None:
+            value, _ = self.options[self._select][-1]
+            self.options[self._select][-1] = (value, data.strip())
+
+    def handle_endtag(self, tag):
+        if tag == "select":
+            self._select = None
+        elif tag == "textarea":
+            # The browser drops the line break that starts a textarea's text.
+            value = self.fields[self._textarea]
+            self.fields[self._textarea] = value[2:] if value.startswith("\r\n") else value[value.startswith("\n"):]
+            self._textarea = None
+
+
+class Page:
+    def __init__(self, url, body, opener):
+        self.url, self.html, self._opener = url, body, opener
+        form = _Form()
+        form.feed(body)
+        self.fields, self.options = form.fields, form.options
+
+    def field(self, control):
+        """The value of the control whose ID is given (ctl00$MainContent$ID)."""
+        return self.fields[self.name(control)]
+
+    @staticmethod
+    def name(control):
+        return "ctl00$MainContent$" + control
+
+    def alerts(self):
+        return [html.unescape(m) for m in re.findall(r"alert\('((?:[^'\\]|\\.)*)'\)", self.html)]
+
+    def post(self, button=None, target=None, **values):
+        """Posts the form back with the given control values, pressing a button or raising
+        __EVENTTARGET for a control (both given by ID)."""
+        data = dict(self.fields)
+        data.update({self.name(k): v for k, v in values.items()})
+        if button:
+            data[self.name(button)] = button
+        if target:
+            data["__EVENTTARGET"] = self.name(target)
+        return _request(self._opener, self.url, urllib.parse.urlencode(data).encode())
+
+
+def _request(opener, url, data=None):
+    with opener.open(url, data, timeout=60) as response:
+        return Page(url, response.read().decode("utf-8"), opener)
+
+
+def open_page(base, path):
+    opener = urllib.request.build_opener(urllib.request.HTTPCookieProcessor(http.cookiejar.CookieJar()))
+    return _request(opener, base + path)
+
+
+def query(sql, *args):
+    with sqlite3.connect(DATABASE) as db:
+        return db.execute(sql, args).fetchall()
