@@ -6,6 +6,7 @@ import re
 import sqlite3
 import urllib.parse
 import urllib.request
+import uuid
 from html.parser import HTMLParser
 
 DATABASE = os.path.join(os.path.dirname(os.path.dirname(os.path.abspath(__file__))), "App_Data", "BBMASTER.db")
@@ -16,12 +17,19 @@ class _Form(HTMLParser):
 
     def __init__(self):
         super().__init__()
-        self.fields, self.options = {}, {}
+        self.fields, self.options, self.grid = {}, {}, []
         self._select = self._textarea = None
+        self._tables = 0  # depth inside the gvList table
 
     def handle_starttag(self, tag, attrs):
         a = dict(attrs)
         name = a.get("name")
+        if tag == "table" and (self._tables or a.get("id") == "ctl00_MainContent_gvList"):
+            self._tables += 1
+        elif self._tables == 1 and tag == "tr":
+            self.grid.append([])
+        elif self._tables == 1 and tag in ("td", "th"):
+            self.grid[-1].append("")
         if tag == "input" and name and a.get("type") not in ("submit", "image", "button"):
             self.fields[name] = a.get("value") or ""
         elif tag == "select":
@@ -36,6 +44,8 @@ class _Form(HTMLParser):
             self.fields[name] = ""
 
     def handle_data(self, data):
+        if self._tables and self.grid and self.grid[-1]:
+            self.grid[-1][-1] = (self.grid[-1][-1] + " " + data.strip()).strip()
         if self._textarea:
             self.fields[self._textarea] += data
         elif self._select and self.options[self._select] and self.options[self._select][-1][1] is None:
@@ -43,6 +53,8 @@ class _Form(HTMLParser):
             self.options[self._select][-1] = (value, data.strip())
 
     def handle_endtag(self, tag):
+        if tag == "table" and self._tables:
+            self._tables -= 1
         if tag == "select":
             self._select = None
         elif tag == "textarea":
@@ -58,6 +70,8 @@ class Page:
         form = _Form()
         form.feed(body)
         self.fields, self.options = form.fields, form.options
+        # The rows of gvList, each a list of its cells' texts (hidden columns are not rendered).
+        self.grid = form.grid
 
     def field(self, control):
         """The value of the control whose ID is given (ctl00$MainContent$ID)."""
@@ -70,15 +84,18 @@ class Page:
     def alerts(self):
         return [html.unescape(m) for m in re.findall(r"alert\('((?:[^'\\]|\\.)*)'\)", self.html)]
 
-    def post(self, button=None, target=None, **values):
-        """Posts the form back with the given control values, pressing a button or raising
-        __EVENTTARGET for a control (both given by ID)."""
+    def post(self, button=None, target=None, argument="", image=None, **values):
+        """Posts the form back with the given control values, pressing a button or an image button,
+        or raising __EVENTTARGET with __EVENTARGUMENT for a control (each given by its ID below
+        MainContent)."""
         data = dict(self.fields)
         data.update({self.name(k): v for k, v in values.items()})
         if button:
             data[self.name(button)] = button
+        if image:
+            data[self.name(image) + ".x"] = data[self.name(image) + ".y"] = "1"
         if target:
-            data["__EVENTTARGET"] = self.name(target)
+            data["__EVENTTARGET"], data["__EVENTARGUMENT"] = self.name(target), argument
         return _request(self._opener, self.url, urllib.parse.urlencode(data).encode())
 
 
@@ -95,3 +112,16 @@ def open_page(base, path):
 def query(sql, *args):
     with sqlite3.connect(DATABASE) as db:
         return db.execute(sql, args).fetchall()
+
+
+def unique(prefix):
+    return "%s-%s" % (prefix, uuid.uuid4().hex[:10])
+
+
+def add_product(name="Test Product"):
+    """Inserts a product of the test's own; returns its (id, model no, barcode)."""
+    model, barcode = unique("M"), unique("B")
+    with sqlite3.connect(DATABASE) as db:
+        cur = db.execute("INSERT INTO Product (ProductName, BrandName, GroupName, ModelNo, BarCode) "
+                         "VALUES (?, 'TestBrand', 'TestGroup', ?, ?)", (name, model, barcode))
+        return cur.lastrowid, model, barcode
