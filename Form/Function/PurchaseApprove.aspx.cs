@@ -23,8 +23,8 @@ namespace BBMASTER.WEB.Form.Function
 
         protected void Page_PreRender(object sender, EventArgs e)
         {
-            // Mono's TextBox writes neither the type nor the value of the Number mode.
-            txtChalanTotal.Attributes["type"] = "number";
+            // Mono's TextBox writes no value for the Number mode (nor its type, which Mono's
+            // partial postback script would not post).
             txtChalanTotal.Attributes["value"] = txtChalanTotal.Text;
         }
 

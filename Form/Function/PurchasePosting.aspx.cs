@@ -44,10 +44,10 @@ namespace BBMASTER.WEB.Form.Function
 
         protected void Page_PreRender(object sender, EventArgs e)
         {
-            // Mono's TextBox writes neither the type nor the value of the Date and Number modes.
+            // Mono's TextBox writes no value for the Date and Number modes (nor their type, which
+            // Mono's partial postback script would not post).
             foreach (TextBox box in new[] { txtPurchaseDate, txtUnitPrice, txtPurchaseQty })
             {
-                box.Attributes["type"] = box.TextMode.ToString().ToLowerInvariant();
                 box.Attributes["value"] = box.Text;
             }
         }
