@@ -1,6 +1,5 @@
 """Opens a Web Forms page and posts it back the way a browser does."""
 import html
-import http.cookiejar
 import os
 import re
 import sqlite3
@@ -65,8 +64,8 @@ class _Form(HTMLParser):
 
 
 class Page:
-    def __init__(self, url, body, opener):
-        self.url, self.html, self._opener = url, body, opener
+    def __init__(self, url, body):
+        self.url, self.html = url, body
         form = _Form()
         form.feed(body)
         self.fields, self.options = form.fields, form.options
@@ -96,17 +95,16 @@ class Page:
             data[self.name(image) + ".x"] = data[self.name(image) + ".y"] = "1"
         if target:
             data["__EVENTTARGET"], data["__EVENTARGUMENT"] = self.name(target), argument
-        return _request(self._opener, self.url, urllib.parse.urlencode(data).encode())
+        return _request(self.url, urllib.parse.urlencode(data).encode())
 
 
-def _request(opener, url, data=None):
-    with opener.open(url, data, timeout=60) as response:
-        return Page(url, response.read().decode("utf-8"), opener)
+def _request(url, data=None):
+    with urllib.request.urlopen(url, data, timeout=60) as response:
+        return Page(url, response.read().decode("utf-8"))
 
 
 def open_page(base, path):
-    opener = urllib.request.build_opener(urllib.request.HTTPCookieProcessor(http.cookiejar.CookieJar()))
-    return _request(opener, base + path)
+    return _request(base + path)
 
 
 def query(sql, *args):
