@@ -1,3 +1,4 @@
+import contextlib
 import os
 import signal
 import socket
@@ -16,9 +17,9 @@ def free_port():
         return s.getsockname()[1]
 
 
-@pytest.fixture(scope="session")
-def site():
-    """Starts the site through the README's start command; yields its base URL."""
+@contextlib.contextmanager
+def started_site():
+    """Starts the site through the README's start command; yields its process, base URL and ports."""
     env = dict(os.environ, PORT=str(free_port()), FCGI_PORT=str(free_port()))
     proc = subprocess.Popen([os.path.join(ROOT, "start")], env=env, start_new_session=True,
                             stdout=subprocess.PIPE, stderr=subprocess.STDOUT)
@@ -33,7 +34,16 @@ def site():
                 if proc.poll() is not None or time.time() > deadline:
                     raise RuntimeError("site did not start:\n" + proc.stdout.read().decode())
                 time.sleep(1)
-        yield base
+        yield proc, base, env
     finally:
-        os.killpg(proc.pid, signal.SIGTERM)
+        try:
+            os.killpg(proc.pid, signal.SIGTERM)
+        except ProcessLookupError:
+            pass
         proc.wait(timeout=30)
+
+
+@pytest.fixture(scope="session")
+def site():
+    with started_site() as (_, base, _):
+        yield base

@@ -1,3 +1,9 @@
+import os
+import signal
+import socket
+import time
+
+from conftest import started_site
 from webform import open_page
 
 POSTING = "/Form/Function/PurchasePosting.aspx"
@@ -20,3 +26,18 @@ def test_both_pages_open_with_their_controls_and_labels(site):
     for label in ("Pending Purchase Chalan", "Purchase Date", "Supplier Name", "Chalan Total", "Narration"):
         assert "<label>%s</label>" % label in approve.html
     assert 'value="Approve"' in approve.html and 'value="Decline"' in approve.html
+
+
+def test_ctrl_c_stops_both_servers():
+    with started_site() as (start, _, env):
+        os.killpg(start.pid, signal.SIGINT)  # Ctrl-C reaches the terminal's whole process group
+        start.wait(timeout=30)
+        deadline = time.time() + 20
+        for port in (env["PORT"], env["FCGI_PORT"]):
+            while True:
+                try:
+                    socket.create_connection(("127.0.0.1", int(port)), timeout=5).close()
+                except ConnectionRefusedError:
+                    break
+                assert time.time() < deadline, "port %s still served" % port
+                time.sleep(0.5)
