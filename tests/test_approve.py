@@ -79,10 +79,15 @@ def test_a_chalan_saved_on_the_posting_page_is_approved_and_leaves_the_list(site
 
 def test_decline_marks_the_chalan_declined(site):
     purchase_id, chalan = add_purchase()
+    other = pick(open_page(site, APPROVE), purchase_id)  # a second user's page, opened before the decline
     page = pick(open_page(site, APPROVE), purchase_id).post(button="btnDecline", txtNarration="damaged")
     assert page.alerts() == ["Purchase chalan declined successfully."]
     assert query("SELECT Status, Narration FROM Purchase WHERE Id = ?", purchase_id) == [("declined", "damaged")]
     assert chalan not in [text for _, text in chalans(page)]
+    page = other.post(button="btnApprove", txtNarration="late")
+    assert page.alerts() == ["Purchase chalan is no longer pending."]
+    assert query("SELECT Status, Narration FROM Purchase WHERE Id = ?", purchase_id) == [("declined", "damaged")]
+    assert chalan not in [text for _, text in chalans(page)] and page.field("hfId") == ""
 
 
 def test_approve_with_no_chalan_picked_says_so_and_changes_nothing(site):

@@ -120,18 +120,20 @@ namespace BBMASTER.WEB.Form.Function
                 ShowMessage("Please select a purchase chalan.");
                 return;
             }
+            int updated;
+            // Only a chalan that is still pending: another user may have approved or declined it.
             using (SqliteConnection con = new SqliteConnection(connectionString))
-            using (SqliteCommand cmd = new SqliteCommand("UPDATE Purchase SET Status = @Status, Narration = @Narration WHERE Id = @Id", con))
+            using (SqliteCommand cmd = new SqliteCommand("UPDATE Purchase SET Status = @Status, Narration = @Narration WHERE Id = @Id AND Status = 'pending'", con))
             {
                 cmd.Parameters.AddWithValue("@Status", status);
                 cmd.Parameters.AddWithValue("@Narration", txtNarration.Text.Trim());
                 cmd.Parameters.AddWithValue("@Id", hfId.Value);
                 con.Open();
-                cmd.ExecuteNonQuery();
+                updated = cmd.ExecuteNonQuery();
             }
             LoadPurchaseChalan();
             ClearForm();
-            ShowMessage("Purchase chalan " + status + " successfully.");
+            ShowMessage(updated == 0 ? "Purchase chalan is no longer pending." : "Purchase chalan " + status + " successfully.");
         }
 
         protected void btnRefresh_Click(object sender, EventArgs e)
